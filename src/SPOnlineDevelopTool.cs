@@ -106,12 +106,12 @@ namespace SPOnlineDevelopTool.SPOnlineDevelopTool
                 base.Render(writer);
                 CreateLst();
                 StringBuilder sb = new StringBuilder();
-                sb.AppendLine(@"<link rel=""stylesheet"" href=""~/_layouts/SPOnlineDevelopTool/Script/ace-builds-master/MyEditor.css"" type=""text/css"" />");
-                sb.AppendLine(@"<script type=""text/javascript"" src=""~/_layouts/SPOnlineDevelopTool/Script/ace-builds-master/src/ace.js""></script>");
+                sb.AppendLine(@"<link rel=""stylesheet"" href=""" + ResolveUrl(_editStyle) + @""" type=""text/css"" />");
+                sb.AppendLine(@"<script type=""text/javascript"" src=""" + ResolveUrl(_editScript) + @"""></script>");
                 sb.AppendLine(@"<pre id=""editor""></pre>");
                 sb.AppendLine(@"<script type=""text/javascript"">var hfHtml=$('#" + hfHtml.ClientID + "');</script>");
                 sb.AppendLine(@"<input type=""hidden"" id=""hfHtmlID"" value=""" + CodeID + "\" />");
-                sb.AppendLine(@"<script type=""text/javascript"" src=""~/_layouts/SPOnlineDevelopTool/Script/ace-builds-master/MyEditor.js""></script>");
+                sb.AppendLine(@"<script type=""text/javascript"" src=""" + ResolveUrl(_myEditScript) + @"""></script>");
 
 
                 writer.Write(sb.ToString());
