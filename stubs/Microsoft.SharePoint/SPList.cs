@@ -22,7 +22,7 @@ namespace Microsoft.SharePoint
 
         public Guid Add(string title, string description, SPListTemplateType templateType)
         {
-            SPList list = new SPList(title, description, templateType);
+            SPList list = new SPList(title);
             lock (lists) lists.Add(list);
             return list.ID;
         }
@@ -30,19 +30,15 @@ namespace Microsoft.SharePoint
 
     public class SPList
     {
-        internal SPList(string title, string description, SPListTemplateType templateType)
+        internal SPList(string title)
         {
             ID = Guid.NewGuid();
             Title = title;
-            Description = description;
-            BaseTemplate = templateType;
             Fields = new SPFieldCollection();
         }
 
-        public Guid ID { get; private set; }
-        public string Title { get; private set; }
-        public string Description { get; private set; }
-        public SPListTemplateType BaseTemplate { get; private set; }
+        internal Guid ID { get; private set; }
+        internal string Title { get; private set; }
         public SPFieldCollection Fields { get; private set; }
         public bool EnableVersioning { get; set; }
         public bool EnableMinorVersions { get; set; }
