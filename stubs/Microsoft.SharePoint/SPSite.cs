@@ -51,8 +51,7 @@ namespace Microsoft.SharePoint
         {
             get
             {
-                HttpContext context = HttpContext.Current;
-                bool isSystem = context != null && context.Request.QueryString["user"] == "system";
+                bool isSystem = HttpContext.Current.Request.QueryString["user"] == "system";
                 return isSystem ? Site.SystemAccount : new SPUser(1);
             }
         }
