@@ -132,8 +132,8 @@ namespace SPOnlineDevelopTool.SPOnlineDevelopTool
             List<SPListInfo> lst = new List<SPListInfo>(){
                new SPListInfo(){ ListDescription="前端代码库",ListName="代码库",
                    SPType=SPListTemplateType.GenericList
-                   ,AddFieldAsXmls=new string[]{@"<Field Type=""String"" DisplayName=""代码"" EnforceUniqueValues=""FALSE"" Indexed=""FALSE""  StaticName=""Code"" Name=""Code"" />",
-                @"<Field Type=""String"" DisplayName=""代码编号"" StaticName=""CodeID"" EnforceUniqueValues=""FALSE"" Indexed=""FALSE"" Name=""CodeID"" />"}
+                   ,AddFieldAsXmls=new string[]{@"<Field Type=""Note"" DisplayName=""代码"" EnforceUniqueValues=""FALSE"" Indexed=""FALSE""  StaticName=""Code"" Name=""Code"" />",
+                @"<Field Type=""Text"" DisplayName=""代码编号"" StaticName=""CodeID"" EnforceUniqueValues=""FALSE"" Indexed=""FALSE"" Name=""CodeID"" />"}
                }
             };
             CreateListByListInfo(SPContext.Current.Site.RootWeb, lst);

@@ -1,7 +1,8 @@
 // Stand-in for SharePoint's lists: kept in memory by the web that holds them; a list's fields are
-// kept by the internal names that their XML gives.
+// kept by the internal names that their XML gives, and a type that SharePoint doesn't have is refused.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Linq;
 
 namespace Microsoft.SharePoint
@@ -51,9 +52,16 @@ namespace Microsoft.SharePoint
 
     public class SPFieldCollection : List<string>
     {
+        private static readonly string[] FieldTypes = { "Integer", "Text", "Note", "DateTime", "Counter", "Choice", "Lookup", "Boolean",
+            "Number", "Currency", "URL", "Computed", "Guid", "MultiChoice", "Calculated", "File", "User", "UserMulti", "LookupMulti" };
+
         public string AddFieldAsXml(string schemaXml, bool addToDefaultView, SPAddFieldOptions op)
         {
-            string name = XElement.Parse(schemaXml).Attribute("Name").Value;
+            XElement field = XElement.Parse(schemaXml);
+            string type = (string)field.Attribute("Type");
+            if (!FieldTypes.Contains(type))
+                throw new ArgumentException("Field type " + type + " is not installed properly.");
+            string name = field.Attribute("Name").Value;
             Add(name);
             return name;
         }
