@@ -271,7 +271,7 @@ namespace SPOnlineDevelopTool.SPOnlineDevelopTool
 
         private static List<EmbeddedInScripts> GetDefaultEmScriptsLst()
         {
-            List<EmbeddedInScripts> EmScriptsLst = new List<EmbeddedInScripts>(){
+            return new List<EmbeddedInScripts>(){
                 new EmbeddedInScripts(){DisplayText="ACE编辑器",
                     ID=Guid.NewGuid().ToString("N"),
                     LstScript=  new List<ScriptInfo>(){ new ScriptInfo(){ ScriptType=ScriptType.Style,Url=@"/_layouts/ace-builds-master/MyEditor.css"},
@@ -283,7 +283,6 @@ namespace SPOnlineDevelopTool.SPOnlineDevelopTool
                     LstScript=  new List<ScriptInfo>(){ 
             new ScriptInfo(){ ScriptType=ScriptType.Script,Url=@"/_layouts/DRARIRA_Script/jquery.SPServices-2013.01.min.js"}}}
             };
-            return EmScriptsLst;
         }
 
         void btnSubmit_Click(object sender, EventArgs e)
